@@ -24,7 +24,7 @@ namespace SyraRia.WLO
                 SyraRia.TBAUtilities.CLoginUserUtilities objLoginUtilities
                     = new SyraRia.TBAUtilities.CLoginUserUtilities();
 
-                objLoginUtilities.GetSessionUser(ref strDomainName, ref strUserName);
+                objLoginUtilities.GetSessionUser(ref strUserName, ref strDomainName);
 
                 String strColorTheme = SyraRia.EDS.CEnrollmentDatastore.GetInstance().GetTheme(strUserName, strDomainName);
                 if (strColorTheme == "")

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Runtime.InteropServices;
 using NLog;
-using Xceed.Wpf.DataGrid;
-using Xceed.Wpf.DataGrid.Settings;
 
 using SyraRia.AUTH;
 using SyraRia.EDS;

@@ -472,7 +472,7 @@ namespace SyraRia.WLO
                     newWDSProfile.UserID = strUserId;
                     newWDSProfile.Password = strPasswd;
                     newWDSProfile.FormId = strFormId;
-                    newWDSProfile.IsLogInWithFP = (UInt32)0;
+                    newWDSProfile.IsLogInWithFP = 0;
                     newWDSProfile.FullAddress = strWebsite;
 
                     if (m_objLogger != null)

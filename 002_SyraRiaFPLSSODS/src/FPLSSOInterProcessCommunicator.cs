@@ -128,7 +128,7 @@ namespace SyraRia.FPLSSODS
                     m_Logger.Trace("Entering TerminateIPCServerChannel()");
                 if (m_bChannelAcquired)
                 {
-                    if (ChannelServices.GetChannel(m_strIPC) != null)
+                    if (m_ipcFPLServerChannel != null && ChannelServices.GetChannel(m_ipcFPLServerChannel.ChannelName) != null)
                     {
                         if (m_Logger != null)
                             m_Logger.Trace("Channel is registered, unregistering it");
