@@ -31,6 +31,12 @@ namespace SyraRia.WLO
         public event EnrollmentDlgUpdateDelegate m_EnrollmentDlgUpdateEvent;
 
         /// <summary>
+        /// The codes of the first argument: Get Started, and a reminder or never.
+        /// </summary>
+        public const int ENROLL_NOW_ID = 0;
+        public const int ILL_DO_THIS_LATER_ID = 1;
+
+        /// <summary>
         /// contructor
         /// </summary>
         public CEnrollmentOfferDialog()
