@@ -12,9 +12,14 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using NLog;
+using SyraRia.AUTH;
 
 namespace SyraRia.WLO
 {
+    internal delegate void TransactionUpdateHandler(CTransactionData objData);
+
+    internal delegate void ThreadSwitchDelegate();
+
     internal abstract class CAbstractWLOTransaction
     {
         public event TransactionUpdateHandler m_TransacrtionUpdated;
@@ -65,8 +70,39 @@ namespace SyraRia.WLO
         {            
         }
 
+        /// <summary>
+        /// Stops the running operation and waits until it has ended.
+        /// </summary>
         public virtual void StopTransaction()
         {
+            try
+            {
+                if (m_objLogger != null)
+                {
+                    m_objLogger.Trace("Entering StopTransaction method");
+                }
+
+                if (CAbstractWLOTransaction.InProgress == true)
+                {
+                    StopOperation();
+
+                    while (CAbstractWLOTransaction.InProgress == true)
+                    {
+                        System.Threading.Thread.Sleep(100);
+                    }
+                }
+                else
+                {
+                    throw new InvalidOperationException();
+                }
+            }
+            finally
+            {
+                if (m_objLogger != null)
+                {
+                    m_objLogger.Trace("Exiting StopTransaction method");
+                }
+            }
         }
 
         protected CAbstractWLOTransaction()
@@ -117,7 +153,16 @@ namespace SyraRia.WLO
         /// Stops the current Transaction operation.
         /// </summary>
         protected virtual void StopOperation()
-        {            
+        {
+            if (Thread.CurrentThread.ManagedThreadId != m_objSecondryDispatcher.Thread.ManagedThreadId)
+            {
+                // Runs again on the thread of the operation.
+                m_objSecondryDispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadSwitchDelegate(this.StopOperation));
+            }
+            else if (m_objLogger != null)
+            {
+                m_objLogger.Trace("Thread ID in StopOperation :" + Thread.CurrentThread.ManagedThreadId);
+            }
         }
 
         /// <summary>
@@ -126,6 +171,59 @@ namespace SyraRia.WLO
         /// <param name="EventCode"></param>
         protected virtual void OnGUIEvent(int EventCode)
         {
+        }
+        #endregion
+
+        #region Helpers of the transactions
+        /// <summary>
+        /// Rejects the data as StartTransaction does when a transaction is in progress, the data
+        /// is null or of another type than the transaction takes, and takes the calling thread's
+        /// dispatcher as the primary one.
+        /// </summary>
+        protected void CheckTransactionData(CTransactionData objTransData, Type typeExpected)
+        {
+            if (m_bTransactionInProgress)
+            {
+                throw new InvalidOperationException("A Trasnaction is already in progress");
+            }
+            if (objTransData == null)
+            {
+                throw new NullReferenceException("CTransaction Data is null");
+            }
+            if (objTransData.GetType() != typeExpected)
+            {
+                throw new InvalidCastException("Cannot Convert CTransactionData into " + typeExpected.Name);
+            }
+            m_objPrimaryDispatcher = Dispatcher.CurrentDispatcher;
+        }
+
+        /// <summary>
+        /// Verifies the transaction's user for web logon and returns the code that the
+        /// authentication module raises before it returns (1 for verified), also kept in
+        /// m_authenticationReturnCode.
+        /// </summary>
+        protected int VerifyUserForWebLogon(CTransactionData objTransData, int intUserMode)
+        {
+            VerificationForWebLogonDelegate objHandler = (intAuthenticationCode, bAutoLogin) =>
+            {
+                objTransData.m_authenticationReturnCode = intAuthenticationCode;
+            };
+            objTransData.m_authenticationReturnCode = 0;
+            CAuthenticationModule.GetInstance().VerificationUpdateForWebLogon += objHandler;
+            try
+            {
+                CAuthenticationModule.GetInstance().VerifyUserForWebLogon(objTransData.m_strUserName,
+                                                                          objTransData.m_strDomain, true, intUserMode);
+            }
+            finally
+            {
+                CAuthenticationModule.GetInstance().VerificationUpdateForWebLogon -= objHandler;
+            }
+            if (m_objLogger != null)
+            {
+                m_objLogger.Trace("Auth code received: " + objTransData.m_authenticationReturnCode);
+            }
+            return objTransData.m_authenticationReturnCode;
         }
         #endregion
 
