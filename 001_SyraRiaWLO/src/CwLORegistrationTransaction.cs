@@ -77,41 +77,6 @@ namespace SyraRia.WLO
             }
         }
 
-        public override void StopTransaction()
-        {
-            try
-            {
-                if (m_objLogger != null)
-                {
-                    m_objLogger.Trace("Entering StopTransaction method");
-                }
-
-                if (CAbstractWLOTransaction.InProgress == true)
-                {
-
-                    StopOperation();
-
-                    while (CAbstractWLOTransaction.InProgress == true)
-                    {
-                        System.Threading.Thread.Sleep(100);
-                    }
-                }
-                else
-                {
-                    throw new InvalidOperationException();
-                }
-
-            }
-            finally
-            {
-                if (m_objLogger != null)
-                {
-                    m_objLogger.Trace("Exiting StopTransaction method");
-                }
-            }
-
-        }
-
 
         protected override CTransactionData GetTransactionData()
         {
