@@ -2,7 +2,8 @@
  * Fills a website's logon. For an enrolled user with saved profiles for the site it verifies the
  * user's fingerprint, takes the site's profile (the user picks one where there are several),
  * shows the logging-in dialog and hands the filled transaction data to the controller through
- * NotifyUpdateToController.
+ * NotifyUpdateToController. It runs on the caller's thread, blocking data or not, so the
+ * controller has the filled data when StartTransaction returns.
  */
 using System;
 using System.Collections;
@@ -44,14 +45,9 @@ namespace SyraRia.WLO
         {
             CheckTransactionData(objTransData, typeof(CTransactionDataForFilling));
             m_objTranscationData = objTransData;
-            if (m_objTranscationData.m_blocking)
-            {
-                StartOperation();
-            }
-            else
-            {
-                StartOperationInBackGround();
-            }
+            // Runs on the caller's thread for all data, so the update reaches the controller
+            // before this method returns.
+            StartOperation();
         }
 
         protected override CTransactionData GetTransactionData()
