@@ -1,7 +1,10 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using Microsoft.Win32;
 using SyraRia.WDS;
 using SyraRia.WLO;
 using Xunit;
@@ -21,6 +24,7 @@ namespace SyraRia.Tests
         static WebsiteLogOnModuleTests()
         {
             Environment.SetEnvironmentVariable("SYRARIA_DATA_DIR", m_strDataDir);
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(m_strDataDir, "registry"));
             Directory.CreateDirectory(m_strDataDir);
         }
 
@@ -123,6 +127,23 @@ namespace SyraRia.Tests
         }
 
         [Fact]
+        public void SavesEditedLogInPoliciesInPlaceOfTheOldProfiles()
+        {
+            WebNamesAndStatus objEdited = Profiles("shop.example.org")[0];
+            objEdited.m_strPassword = "new-pw";
+            objEdited.m_intStatus = 1;
+            Hashtable htWebLogInPolicy = new Hashtable();
+            htWebLogInPolicy["shop.example.org"] = objEdited;
+            m_objModule.SetLogInPolicyForSites(htWebLogInPolicy);
+
+            WebNamesAndStatus[] objProfiles = Profiles("shop.example.org");
+            Assert.Equal(new[] { "carol" }, objProfiles.Select(p => p.m_strUserID));
+            Assert.Equal("new-pw", objProfiles[0].m_strPassword);
+            Assert.Equal(1, objProfiles[0].m_intStatus);
+            Assert.Contains("new-pw", File.ReadAllText(Path.Combine(m_strDataDir, "SyraRia.WDS.xml")));
+        }
+
+        [Fact]
         public void SavesTheUserFromTheGrid()
         {
             WDSUser objUser = new WDSUser();
@@ -131,6 +152,25 @@ namespace SyraRia.Tests
             m_objModule.SaveLogInfromDatagrid(objUser);
             Assert.Equal(0, m_objModule.GetWebLogOnStatus());
             Assert.Empty(Sites());
+        }
+
+        [Fact]
+        public void SetsTheCultureOfTheLanguageIDInTheRegistry()
+        {
+            CultureInfo objUICulture = Thread.CurrentThread.CurrentUICulture;
+            CultureInfo objCulture = Thread.CurrentThread.CurrentCulture;
+            Registry.LocalMachine.CreateSubKey(@"Software\SyraRia").SetValue("LanguageID", 1036);
+            try
+            {
+                CWebsiteLogOnModule.SetUICulture();
+                Assert.Equal("fr-FR", Thread.CurrentThread.CurrentUICulture.Name);
+                Assert.Equal("fr-FR", Thread.CurrentThread.CurrentCulture.Name);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = objUICulture;
+                Thread.CurrentThread.CurrentCulture = objCulture;
+            }
         }
 
         [Fact]

@@ -206,10 +206,16 @@ namespace SyraRia.WLO
 
                         
                                 
-                        m_objLogger.Trace("- Transaction Event(OnFillingTransactionUpate)");
+                        if (m_objLogger != null)
+                        {
+                            m_objLogger.Trace("- Transaction Event(OnFillingTransactionUpate)");
+                        }
                         
                         m_TransactionManager.m_TransacrtionUpdated -= new TransactionUpdateHandler(OnFillingTransactionUpate);
-                        m_objLogger.Trace("+ Transaction Event(OnFillingTransactionUpate)");
+                        if (m_objLogger != null)
+                        {
+                            m_objLogger.Trace("+ Transaction Event(OnFillingTransactionUpate)");
+                        }
 
                         m_TransactionManager.m_TransacrtionUpdated += new TransactionUpdateHandler(OnFillingTransactionUpate);
                         m_TransactionManager.StartTransaction(objData);
@@ -285,10 +291,16 @@ namespace SyraRia.WLO
                     objData.m_strWebsite = strWebsite;
                     objData.m_intOwnerID = intTransactionOwner;
 
-                    m_objLogger.Trace("- Transaction Event(OnFillingTransactionUpate)");
+                    if (m_objLogger != null)
+                    {
+                        m_objLogger.Trace("- Transaction Event(OnFillingTransactionUpate)");
+                    }
                     
                     m_TransactionManager.m_TransacrtionUpdated -= new TransactionUpdateHandler(OnFillingTransactionUpate);
-                    m_objLogger.Trace("+ Transaction Event(OnFillingTransactionUpate)");
+                    if (m_objLogger != null)
+                    {
+                        m_objLogger.Trace("+ Transaction Event(OnFillingTransactionUpate)");
+                    }
 
                     m_TransactionManager.m_TransacrtionUpdated += new TransactionUpdateHandler(OnFillingTransactionUpate);
                     m_TransactionManager.StartTransaction(objData);
@@ -659,7 +671,8 @@ namespace SyraRia.WLO
                         objWDSProfile.FormId = ((WebNamesAndStatus)htWebLogInPolicy[strwebsite]).m_strFormID;
                         objWDSProfile.IsLogInWithFP = ((WebNamesAndStatus)htWebLogInPolicy[strwebsite]).m_intStatus;
                         objWDSProfile.FullAddress = ((WebNamesAndStatus)htWebLogInPolicy[strwebsite]).m_strFullAddress;
-                        objWDSWebsite.AddProfile(objWDSProfile);
+                        CWebsiteLogOnDatastore.GetInstance().RemoveProfile(m_strUserName, m_strDomainName, objWDSWebsite.Name, objWDSProfile.UserID);
+                        CWebsiteLogOnDatastore.GetInstance().AddProfile(m_strUserName, m_strDomainName, objWDSWebsite.Name, objWDSProfile);
                         objWDSProfile = new WDSProfile();
                         objWDSWebsite = new WDSWebsite();
                     }
@@ -852,7 +865,10 @@ namespace SyraRia.WLO
             }
             catch (Exception)
             {
-                m_objLogger.Trace("Exception occured while finding common name from url");
+                if (m_objLogger != null)
+                {
+                    m_objLogger.Trace("Exception occured while finding common name from url");
+                }
             }
             return strTempWebsiteUrl.ToUpper ();
         }
@@ -879,7 +895,10 @@ namespace SyraRia.WLO
             }
             catch (Exception exp)
             {
-                m_objLogger.Trace(exp.Message);
+                if (m_objLogger != null)
+                {
+                    m_objLogger.Trace(exp.Message);
+                }
             }
             return strTempWebsiteUrl;
         }
@@ -913,7 +932,7 @@ namespace SyraRia.WLO
 				case 1034: // Spanish
 					cultureName = "es-ES";
 					break;
-				case 1035: // French
+				case 1036: // French
 					cultureName = "fr-FR";
 					break;
 			}
