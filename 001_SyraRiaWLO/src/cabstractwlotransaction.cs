@@ -318,7 +318,10 @@ namespace SyraRia.WLO
             ThreadState threadState = m_workerThread.ThreadState;
             if (threadState == ThreadState.Unstarted)
             {
-                m_workerThread.Start();
+                // The unstarted thread is the constructor's, made for StartOperation.
+                m_workerThread = new Thread(new ParameterizedThreadStart(StartWLOOperation));
+                m_workerThread.SetApartmentState(ApartmentState.STA);
+                m_workerThread.Start(m_Type);
             }
             else if (threadState == ThreadState.Running)
             {
