@@ -277,6 +277,7 @@ namespace SyraRia.WLO
                                 m_objLogger.Trace("Starting the SyrariaApplication.exe");
 
                             objProcess.Start();
+                            objProcess.Dispose();
 
 
                             if (m_objLogger != null)
@@ -327,8 +328,11 @@ namespace SyraRia.WLO
 
                 if (System.Threading.Thread.CurrentThread.ManagedThreadId != m_objSecondryDispatcher.Thread.ManagedThreadId)
                 {
-                    m_objLogger.Trace("Invoke Required");
-                    m_objLogger.Trace("Thread ID in StopOperation :" + System.Threading.Thread.CurrentThread.ManagedThreadId);
+                    if (m_objLogger != null)
+                    {
+                        m_objLogger.Trace("Invoke Required");
+                        m_objLogger.Trace("Thread ID in StopOperation :" + System.Threading.Thread.CurrentThread.ManagedThreadId);
+                    }
                     m_objSecondryDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadSwitchDelegate(this.StopOperation));
                 }
                 else
