@@ -78,6 +78,28 @@ namespace SyraRia.Tests
         }
 
         [Fact]
+        public void KeepsEveryProfileThatClientsAddAndExtractAtOnce()
+        {
+            FPLSSODS.CRemoteCommunicator objCache = new FPLSSODS.CRemoteCommunicator();
+            int iCount = objCache.GetFPLSSOProfileCount();
+            int iExtracted = 0;
+            System.Threading.Tasks.Parallel.For(0, 4, iClient =>
+            {
+                FPLSSODS.CFPLSSOProfile objProfile;
+                for (int i = 0; i < 2000; i++)
+                {
+                    objCache.AddFPLSSOProfile(Profile("Client" + iClient));
+                    if (i % 2 == 0 && objCache.ExtractFPLSSOProfile("Client" + iClient, 30, out objProfile))
+                    {
+                        System.Threading.Interlocked.Increment(ref iExtracted);
+                    }
+                }
+            });
+            Assert.Equal(4000, iExtracted);
+            Assert.Equal(iCount + 4000, objCache.GetFPLSSOProfileCount());
+        }
+
+        [Fact]
         public void RemovesAProfileByItemName()
         {
             FPLSSODS.CRemoteCommunicator objCache = new FPLSSODS.CRemoteCommunicator();

@@ -33,7 +33,10 @@ namespace SyraRia.FPLSSODS
                     m_Logger.Trace("Entering AddFPLSSOProfile()");
 
                 objFPLSSOProfile.TimeStamp = DateTime.Now ;
-                m_lstFPLSSOProfile.Add(objFPLSSOProfile);
+                lock (m_lstFPLSSOProfile)
+                {
+                    m_lstFPLSSOProfile.Add(objFPLSSOProfile);
+                }
 
             }
             catch (Exception ex)
@@ -56,13 +59,16 @@ namespace SyraRia.FPLSSODS
             {
                 if (m_Logger != null)
                     m_Logger.Trace("Entering RemoveFPLSSOProfile()");
-                foreach (CFPLSSOProfile objProfile in m_lstFPLSSOProfile)
+                lock (m_lstFPLSSOProfile)
                 {
-                    if (strItemName == objProfile.ItemName)
+                    foreach (CFPLSSOProfile objProfile in m_lstFPLSSOProfile)
                     {
-                        m_lstFPLSSOProfile.Remove(objProfile);
-                        bRet = true;
-                        break;
+                        if (strItemName == objProfile.ItemName)
+                        {
+                            m_lstFPLSSOProfile.Remove(objProfile);
+                            bRet = true;
+                            break;
+                        }
                     }
                 }
             }
@@ -88,13 +94,16 @@ namespace SyraRia.FPLSSODS
             {
                 if (m_Logger != null)
                     m_Logger.Trace("Entering GetFPLSSOProfile()");
-                foreach (CFPLSSOProfile objProfile in m_lstFPLSSOProfile)
+                lock (m_lstFPLSSOProfile)
                 {
-                    if (strItemName == objProfile.ItemName)
+                    foreach (CFPLSSOProfile objProfile in m_lstFPLSSOProfile)
                     {
-                        objProfile_out = objProfile;
-                        bRet = true;
-                        break;
+                        if (strItemName == objProfile.ItemName)
+                        {
+                            objProfile_out = objProfile;
+                            bRet = true;
+                            break;
+                        }
                     }
                 }
             }
@@ -122,22 +131,25 @@ namespace SyraRia.FPLSSODS
                 
                 DateTime dtTime = DateTime.Now;
 
-                for (int i = (m_lstFPLSSOProfile.Count - 1); i >= 0; i--)
+                lock (m_lstFPLSSOProfile)
                 {
-                    if (strItemName.ToLower() == m_lstFPLSSOProfile[i].ItemName.ToLower())
+                    for (int i = (m_lstFPLSSOProfile.Count - 1); i >= 0; i--)
                     {
-                        if ((dtTime - m_lstFPLSSOProfile[i].TimeStamp).TotalSeconds < iTimeOut)
+                        if (strItemName.ToLower() == m_lstFPLSSOProfile[i].ItemName.ToLower())
                         {
-                            objProfile_out = (CFPLSSOProfile)m_lstFPLSSOProfile[i];
-                            m_lstFPLSSOProfile.RemoveAt(i);
-                            bRet = true;
-                            break;
-                        }
-                        else
-                        {
-                            if (m_Logger != null)
-                                m_Logger.Trace("The profile data is time out");
-                            m_lstFPLSSOProfile.RemoveAt(i);
+                            if ((dtTime - m_lstFPLSSOProfile[i].TimeStamp).TotalSeconds < iTimeOut)
+                            {
+                                objProfile_out = (CFPLSSOProfile)m_lstFPLSSOProfile[i];
+                                m_lstFPLSSOProfile.RemoveAt(i);
+                                bRet = true;
+                                break;
+                            }
+                            else
+                            {
+                                if (m_Logger != null)
+                                    m_Logger.Trace("The profile data is time out");
+                                m_lstFPLSSOProfile.RemoveAt(i);
+                            }
                         }
                     }
                 }

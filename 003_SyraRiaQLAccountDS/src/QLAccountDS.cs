@@ -48,7 +48,10 @@ namespace SyraRia.QLAccountDS
                     m_Logger.Trace("Entering AddQLAccountProfile()");
                 }
                 objQLAccountProfile.TimeStamp = DateTime.Now;
-                m_lstQLAccountProfile.Add(objQLAccountProfile);
+                lock (m_lstQLAccountProfile)
+                {
+                    m_lstQLAccountProfile.Add(objQLAccountProfile);
+                }
             }
             catch (Exception ex)
             {
@@ -81,13 +84,16 @@ namespace SyraRia.QLAccountDS
                     m_Logger.Trace("Entering RemoveQLAccountProfile()");
                 }
 
-                foreach (CQLAccountProfile objProfile in m_lstQLAccountProfile)
+                lock (m_lstQLAccountProfile)
                 {
-                    if (strWebsiteName == objProfile.WebsiteName)
+                    foreach (CQLAccountProfile objProfile in m_lstQLAccountProfile)
                     {
-                        m_lstQLAccountProfile.Remove(objProfile);
-                        bRet = true;
-                        break;
+                        if (strWebsiteName == objProfile.WebsiteName)
+                        {
+                            m_lstQLAccountProfile.Remove(objProfile);
+                            bRet = true;
+                            break;
+                        }
                     }
                 }
             }
@@ -125,13 +131,16 @@ namespace SyraRia.QLAccountDS
                 {
                     m_Logger.Trace("Entering GetQLAccountProfile()");
                 }
-                foreach (CQLAccountProfile objProfile in m_lstQLAccountProfile)
+                lock (m_lstQLAccountProfile)
                 {
-                    if (strWebsiteName == objProfile.WebsiteName)
+                    foreach (CQLAccountProfile objProfile in m_lstQLAccountProfile)
                     {
-                        objProfile_out = objProfile;
-                        bRet = true;
-                        break;
+                        if (strWebsiteName == objProfile.WebsiteName)
+                        {
+                            objProfile_out = objProfile;
+                            bRet = true;
+                            break;
+                        }
                     }
                 }
             }
@@ -174,28 +183,31 @@ namespace SyraRia.QLAccountDS
                 DateTime dtNow = DateTime.Now;
 
                 // Read the list in reverse, as the latest profiles will be at the end of the list
-                for (int iIndex = m_lstQLAccountProfile.Count - 1; iIndex >= 0; iIndex--)
+                lock (m_lstQLAccountProfile)
                 {
-                    // Search for the website which we are looking for
-                    if (GetFirstPartOfWebsite(strWebsiteName).ToLower() == m_lstQLAccountProfile[iIndex].WebsiteName.ToLower())
+                    for (int iIndex = m_lstQLAccountProfile.Count - 1; iIndex >= 0; iIndex--)
                     {
-                        // Check if the found entry is stale, the QLAccountProfile is considered stale if it is older than iTimeOut seconds
-                        if ((dtNow - m_lstQLAccountProfile[iIndex].TimeStamp).TotalSeconds < iTimeOut)
+                        // Search for the website which we are looking for
+                        if (GetFirstPartOfWebsite(strWebsiteName).ToLower() == m_lstQLAccountProfile[iIndex].WebsiteName.ToLower())
                         {
-                            // This entry is not stale, so extract the entry and return
-                            objProfile_out = m_lstQLAccountProfile[iIndex];
-                            m_lstQLAccountProfile.RemoveAt(iIndex);
-                            bRet = true; 
-                            break;
-                        }
-                        else
-                        {
-                            // The entry found is stale, remove this entry
-                            if (m_Logger != null)
+                            // Check if the found entry is stale, the QLAccountProfile is considered stale if it is older than iTimeOut seconds
+                            if ((dtNow - m_lstQLAccountProfile[iIndex].TimeStamp).TotalSeconds < iTimeOut)
                             {
-                                m_Logger.Trace("QL profile data is time out");
+                                // This entry is not stale, so extract the entry and return
+                                objProfile_out = m_lstQLAccountProfile[iIndex];
+                                m_lstQLAccountProfile.RemoveAt(iIndex);
+                                bRet = true; 
+                                break;
                             }
-                            m_lstQLAccountProfile.RemoveAt(iIndex);
+                            else
+                            {
+                                // The entry found is stale, remove this entry
+                                if (m_Logger != null)
+                                {
+                                    m_Logger.Trace("QL profile data is time out");
+                                }
+                                m_lstQLAccountProfile.RemoveAt(iIndex);
+                            }
                         }
                     }
                 }
