@@ -4,6 +4,7 @@ using System.Collections;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
+using System.Security.Principal;
 
 using System.Windows.Forms;
 
@@ -86,7 +87,7 @@ namespace SyraRia.FPLSSODS
                         if (m_Logger != null)
                             m_Logger.Trace("Channel acquired with URI " + strObjectName);
                         IDictionary d = new Hashtable();
-                        d["authorizedGroup"] = "EveryOne";
+                        d["authorizedGroup"] = WindowsIdentity.GetCurrent().Name;
                         d["portName"] = strObjectName;
                         d["name"] = strObjectName;
                         m_ipcFPLServerChannel = new IpcServerChannel(d, null);

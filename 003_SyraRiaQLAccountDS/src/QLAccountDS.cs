@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Serialization.Formatters;
+using System.Security.Principal;
 using System.Windows.Forms;
 using System.Runtime.Remoting.Channels.Ipc;
 using System.Runtime.Remoting;
@@ -350,7 +351,7 @@ namespace SyraRia.QLAccountDS
 
                         IDictionary props = new Hashtable();
 
-                        props["authorizedGroup"] = "EveryOne";
+                        props["authorizedGroup"] = WindowsIdentity.GetCurrent().Name;
                         props["portName"] = strObjectName;
                         props["name"] = strObjectName;
 
