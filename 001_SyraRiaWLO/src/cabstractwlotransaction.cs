@@ -316,20 +316,14 @@ namespace SyraRia.WLO
         protected void StartWLOOperationInBackGround(int m_Type)
         {
             ThreadState threadState = m_workerThread.ThreadState;
-            if (threadState == ThreadState.Unstarted)
-            {
-                // The unstarted thread is the constructor's, made for StartOperation.
-                m_workerThread = new Thread(new ParameterizedThreadStart(StartWLOOperation));
-                m_workerThread.SetApartmentState(ApartmentState.STA);
-                m_workerThread.Start(m_Type);
-            }
-            else if (threadState == ThreadState.Running)
+            if (threadState == ThreadState.Running)
             {
                 throw new InvalidOperationException("Background worker thread is already running");
             }
             else
             {
-                // The new thread takes m_Type as its start argument, boxed to object for
+                // Any other thread, the constructor's unstarted one for StartOperation included, is
+                // replaced. The new thread takes m_Type as its start argument, boxed to object for
                 // StartWLOOperation.
                 m_workerThread = new Thread(new ParameterizedThreadStart(StartWLOOperation));
                 m_workerThread.SetApartmentState(ApartmentState.STA);
