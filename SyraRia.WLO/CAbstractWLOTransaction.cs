@@ -3,7 +3,7 @@
  * to the UI thread. A subclass overrides StartOperation or StartWLOOperation and
  * GetTransactionData, launches work with StartOperationInBackGround or
  * StartWLOOperationInBackGround, and calls NotifyUpdateToController. That call moves to the
- * primary dispatcher's thread and raises m_TransacrtionUpdated with fresh transaction data.
+ * primary dispatcher's thread and raises m_TransactionUpdated with fresh transaction data.
  * m_bTransactionInProgress is static, so InProgress reflects all instances together; this class
  * only initialises it to false.
  */
@@ -22,7 +22,7 @@ namespace SyraRia.WLO
 
     internal abstract class CAbstractWLOTransaction
     {
-        public event TransactionUpdateHandler m_TransacrtionUpdated;
+        public event TransactionUpdateHandler m_TransactionUpdated;
 
         #region Private Veriables
 
@@ -33,7 +33,7 @@ namespace SyraRia.WLO
         /// Thread without a null check.
         /// </summary>
         protected Dispatcher m_objPrimaryDispatcher;
-        protected Dispatcher m_objSecondryDispatcher;
+        protected Dispatcher m_objSecondaryDispatcher;
         private Logger m_objLogger;
 
         #endregion
@@ -154,10 +154,10 @@ namespace SyraRia.WLO
         /// </summary>
         protected virtual void StopOperation()
         {
-            if (Thread.CurrentThread.ManagedThreadId != m_objSecondryDispatcher.Thread.ManagedThreadId)
+            if (Thread.CurrentThread.ManagedThreadId != m_objSecondaryDispatcher.Thread.ManagedThreadId)
             {
                 // Runs again on the thread of the operation.
-                m_objSecondryDispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadSwitchDelegate(this.StopOperation));
+                m_objSecondaryDispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadSwitchDelegate(this.StopOperation));
             }
             else if (m_objLogger != null)
             {
@@ -247,9 +247,9 @@ namespace SyraRia.WLO
             {
                 try
                 {
-                    if (m_TransacrtionUpdated != null)
+                    if (m_TransactionUpdated != null)
                     {
-                        m_TransacrtionUpdated(GetTransactionData());
+                        m_TransactionUpdated(GetTransactionData());
                     }
                 }
                 catch (Exception e)
@@ -271,13 +271,13 @@ namespace SyraRia.WLO
             if (m_objLogger != null)
             {
                 // Logs whether any observer is subscribed before the event is raised.
-                m_objLogger.Debug("m_TransacrtionUpdated " + (m_TransacrtionUpdated != null ? "!=" : "==") + " null");
+                m_objLogger.Debug("m_TransactionUpdated " + (m_TransactionUpdated != null ? "!=" : "==") + " null");
             }
             
-            if (m_TransacrtionUpdated != null)
+            if (m_TransactionUpdated != null)
             {
                 // Call view observers...
-                m_TransacrtionUpdated(GetTransactionData());
+                m_TransactionUpdated(GetTransactionData());
             }
         }
         #endregion

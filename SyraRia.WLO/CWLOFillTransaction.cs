@@ -18,7 +18,7 @@ namespace SyraRia.WLO
     {
         private Logger m_objLogger;
         protected static CWLOFillTransaction m_instance = null;
-        protected CTransactionData m_objTranscationData = null;
+        protected CTransactionData m_objTransactionData = null;
 
         public static CWLOFillTransaction GetInstance()
         {
@@ -44,7 +44,7 @@ namespace SyraRia.WLO
         public override void StartTransaction(CTransactionData objTransData)
         {
             CheckTransactionData(objTransData, typeof(CTransactionDataForFilling));
-            m_objTranscationData = objTransData;
+            m_objTransactionData = objTransData;
             // Runs on the caller's thread for all data, so the update reaches the controller
             // before this method returns.
             StartOperation();
@@ -52,7 +52,7 @@ namespace SyraRia.WLO
 
         protected override CTransactionData GetTransactionData()
         {
-            return m_objTranscationData;
+            return m_objTransactionData;
         }
 
         /// <summary>
@@ -60,10 +60,10 @@ namespace SyraRia.WLO
         /// </summary>
         public void GetWebsiteAndUrl(ref string strUserName, ref string strURL)
         {
-            if (m_objTranscationData != null)
+            if (m_objTransactionData != null)
             {
-                strUserName = m_objTranscationData.m_strUserID;
-                strURL = m_objTranscationData.m_strWebsite;
+                strUserName = m_objTransactionData.m_strUserID;
+                strURL = m_objTransactionData.m_strWebsite;
             }
         }
 
@@ -73,22 +73,22 @@ namespace SyraRia.WLO
             try
             {
                 m_bTransactionInProgress = true;
-                m_objSecondryDispatcher = Dispatcher.CurrentDispatcher;
+                m_objSecondaryDispatcher = Dispatcher.CurrentDispatcher;
 
                 CWebsiteLogOnModule.SetUICulture();
 
                 ArrayList arrProfiles;
-                if (CEnrollmentDatastore.GetInstance().IsUserEnrolled(m_objTranscationData.m_strUserName, m_objTranscationData.m_strDomain) > 0
-                    && CWebsiteLogOnDatastore.GetInstance().GetProfiles(m_objTranscationData.m_strUserName, m_objTranscationData.m_strDomain,
-                                                                        m_objTranscationData.m_strWebsite, out arrProfiles) > 0
-                    && VerifyUserForWebLogon(m_objTranscationData, 0) == 1)
+                if (CEnrollmentDatastore.GetInstance().IsUserEnrolled(m_objTransactionData.m_strUserName, m_objTransactionData.m_strDomain) > 0
+                    && CWebsiteLogOnDatastore.GetInstance().GetProfiles(m_objTransactionData.m_strUserName, m_objTransactionData.m_strDomain,
+                                                                        m_objTransactionData.m_strWebsite, out arrProfiles) > 0
+                    && VerifyUserForWebLogon(m_objTransactionData, 0) == 1)
                 {
                     WDSProfile objProfile = ChooseProfile(arrProfiles);
                     if (objProfile != null)
                     {
-                        m_objTranscationData.m_strFormID = objProfile.FormId;
-                        m_objTranscationData.m_strUserID = objProfile.UserID;
-                        m_objTranscationData.m_strPassword = objProfile.Password;
+                        m_objTransactionData.m_strFormID = objProfile.FormId;
+                        m_objTransactionData.m_strUserID = objProfile.UserID;
+                        m_objTransactionData.m_strPassword = objProfile.Password;
                         ShowLoggingInDialog();
                         bFilled = true;
                     }

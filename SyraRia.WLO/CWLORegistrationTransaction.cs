@@ -11,7 +11,7 @@ namespace SyraRia.WLO
     {
         private Logger m_objLogger;
         protected static CWLORegistrationTransaction m_instance = null;
-        protected CTransactionData m_objTranscationData = null;
+        protected CTransactionData m_objTransactionData = null;
         SyraRia.TBAUtilities.CIniManager m_objWLOConfiguration;
         SyraRia.WLO.CEnrollmentOfferDialog m_objEnrollmentOfferDlg;
         SyraRia.TBAUtilities.CWebsiteUtilities m_objCWebsiteUtilities;
@@ -35,7 +35,7 @@ namespace SyraRia.WLO
                     System.Type m_compareType = System.Type.GetType("SyraRia.WLO.CTransactionDataForRegistration");
                     if (m_objTransDataType == m_compareType)
                     {
-                        m_objTranscationData = objTransData;
+                        m_objTransactionData = objTransData;
                         m_objPrimaryDispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
 
                         if (m_objLogger != null)
@@ -44,7 +44,7 @@ namespace SyraRia.WLO
                             m_objLogger.Trace("Primary Dispatcher thread Aprtment State:" + System.Threading.Thread.CurrentThread.GetApartmentState());
                         }
 
-                        if (m_objTranscationData.m_blocking)
+                        if (m_objTransactionData.m_blocking)
                         {
                             if (m_objLogger != null)
                             {
@@ -80,7 +80,7 @@ namespace SyraRia.WLO
 
         protected override CTransactionData GetTransactionData()
         {
-            return m_objTranscationData;
+            return m_objTransactionData;
         }
 
         protected override void StartOperation()
@@ -88,15 +88,15 @@ namespace SyraRia.WLO
             try
             {
                 m_bTransactionInProgress = true;
-                m_objSecondryDispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+                m_objSecondaryDispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
 
                 if (m_objLogger != null)
                 {
                     m_objLogger.Trace("Thread ID in StartOperation :" + System.Threading.Thread.CurrentThread.ManagedThreadId);
-                    if (m_objSecondryDispatcher != null)
+                    if (m_objSecondaryDispatcher != null)
                     {
-                        m_objLogger.Trace("Secondry Dispatcher Thread ID in StartOperation :" + m_objSecondryDispatcher.Thread.ManagedThreadId);
-                        m_objLogger.Trace("Secondry Dispatcher Thread Aprtment State in StartOperation :" + m_objSecondryDispatcher.Thread.GetApartmentState());
+                        m_objLogger.Trace("Secondry Dispatcher Thread ID in StartOperation :" + m_objSecondaryDispatcher.Thread.ManagedThreadId);
+                        m_objLogger.Trace("Secondry Dispatcher Thread Aprtment State in StartOperation :" + m_objSecondaryDispatcher.Thread.GetApartmentState());
                     }
                 }
 
@@ -112,24 +112,24 @@ namespace SyraRia.WLO
 
 
                 int intEnrollementCount =
-                    SyraRia.EDS.CEnrollmentDatastore.GetInstance().IsUserEnrolled(m_objTranscationData.m_strUserName, m_objTranscationData.m_strDomain);
+                    SyraRia.EDS.CEnrollmentDatastore.GetInstance().IsUserEnrolled(m_objTransactionData.m_strUserName, m_objTransactionData.m_strDomain);
 
                 if (intEnrollementCount > 0)
                 {
                     SyraRia.WDS.WDSUser objWDSIUser = null;
 
 
-                    SyraRia.WDS.CWebsiteLogOnDatastore.GetInstance().GetUser(m_objTranscationData.m_strUserName, m_objTranscationData.m_strDomain, out objWDSIUser);
+                    SyraRia.WDS.CWebsiteLogOnDatastore.GetInstance().GetUser(m_objTransactionData.m_strUserName, m_objTransactionData.m_strDomain, out objWDSIUser);
 
 
                     if (objWDSIUser != null)
                     {
-                        if (!ExistProfileData(m_objTranscationData.m_strWebsite, m_objTranscationData.m_strFormID, m_objTranscationData.m_strUserID, m_objTranscationData.m_strPassword))
+                        if (!ExistProfileData(m_objTransactionData.m_strWebsite, m_objTransactionData.m_strFormID, m_objTransactionData.m_strUserID, m_objTransactionData.m_strPassword))
                         {
                             LaunchAuthenticationForRegistration();
                         }
                             
-                        m_objTranscationData.m_authenticationReturnCode = 100;
+                        m_objTransactionData.m_authenticationReturnCode = 100;
 
                     }
                     
@@ -138,8 +138,8 @@ namespace SyraRia.WLO
                 {
                     ShowEnrollmentOfferDialog();                    
 
-                    ((CTransactionDataForRegistration)m_objTranscationData).m_registration_code = 2;
-                    m_objTranscationData.m_authenticationReturnCode = 100;                    
+                    ((CTransactionDataForRegistration)m_objTransactionData).m_registration_code = 2;
+                    m_objTransactionData.m_authenticationReturnCode = 100;                    
                 }                
             }
             catch (Exception e)
@@ -170,13 +170,13 @@ namespace SyraRia.WLO
 
             string strReminder = "";
 
-            if (m_objWLOConfiguration.Read(m_objTranscationData.m_strDomain + "/" + m_objTranscationData.m_strUserName,
+            if (m_objWLOConfiguration.Read(m_objTransactionData.m_strDomain + "/" + m_objTransactionData.m_strUserName,
                 "ReminderSet", ref strReminder))
             {
 
                 string strDateSet = "";
 
-                m_objWLOConfiguration.Read(m_objTranscationData.m_strDomain + "/" + m_objTranscationData.m_strUserName,
+                m_objWLOConfiguration.Read(m_objTransactionData.m_strDomain + "/" + m_objTransactionData.m_strUserName,
                                             "DateSet", ref strDateSet);
 
                 int intNoOfDays = 0;
@@ -297,13 +297,13 @@ namespace SyraRia.WLO
                     {
                         if (m_objWLOConfiguration != null)
                         {
-                            if (m_objWLOConfiguration.Write(m_objTranscationData.m_strDomain + "/" + m_objTranscationData.m_strUserName,
+                            if (m_objWLOConfiguration.Write(m_objTransactionData.m_strDomain + "/" + m_objTransactionData.m_strUserName,
                                 "ReminderSet", intRemindTimer.ToString()))
                             {
                                 if (m_objLogger != null)
                                     m_objLogger.Trace("Updated configuration to ini file");
 
-                                m_objWLOConfiguration.Write(m_objTranscationData.m_strDomain + "/" + m_objTranscationData.m_strUserName,
+                                m_objWLOConfiguration.Write(m_objTransactionData.m_strDomain + "/" + m_objTransactionData.m_strUserName,
                                     "DateSet", DateTime.Today.ToString());
                             }
                             else
@@ -326,14 +326,14 @@ namespace SyraRia.WLO
                     m_objLogger.Trace("Entering StopOperation method");
                 }
 
-                if (System.Threading.Thread.CurrentThread.ManagedThreadId != m_objSecondryDispatcher.Thread.ManagedThreadId)
+                if (System.Threading.Thread.CurrentThread.ManagedThreadId != m_objSecondaryDispatcher.Thread.ManagedThreadId)
                 {
                     if (m_objLogger != null)
                     {
                         m_objLogger.Trace("Invoke Required");
                         m_objLogger.Trace("Thread ID in StopOperation :" + System.Threading.Thread.CurrentThread.ManagedThreadId);
                     }
-                    m_objSecondryDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadSwitchDelegate(this.StopOperation));
+                    m_objSecondaryDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadSwitchDelegate(this.StopOperation));
                 }
                 else
                 {
@@ -364,10 +364,10 @@ namespace SyraRia.WLO
             if (m_objLogger != null)
             {
                 m_objLogger.Debug("inside LaunchAuthenticationForRegistration");
-                m_objLogger.Debug("User Name" + m_objTranscationData.m_strUserName + "Domain name" + m_objTranscationData.m_strDomain);
+                m_objLogger.Debug("User Name" + m_objTransactionData.m_strUserName + "Domain name" + m_objTransactionData.m_strDomain);
             }
 
-            if (((CTransactionDataForRegistration)m_objTranscationData).m_generic_mode)
+            if (((CTransactionDataForRegistration)m_objTransactionData).m_generic_mode)
             {
                 intUserMode = 3;
             }
@@ -375,8 +375,8 @@ namespace SyraRia.WLO
             CAuthenticationModule.GetInstance().VerificationUpdateForWebLogon +=
                         new VerificationForWebLogonDelegate(CWLORegistrationTransaction_VerificationUpdateForWebLogon);
 
-            CAuthenticationModule.GetInstance().VerifyUserForWebLogon(m_objTranscationData.m_strUserName,
-                                                                      m_objTranscationData.m_strDomain, true, intUserMode);
+            CAuthenticationModule.GetInstance().VerifyUserForWebLogon(m_objTransactionData.m_strUserName,
+                                                                      m_objTransactionData.m_strDomain, true, intUserMode);
             if (m_objLogger != null)
             {
                 m_objLogger.Debug("exiting LaunchAuthenticationForRegistration");
@@ -404,12 +404,12 @@ namespace SyraRia.WLO
             // if authentication is succesfull - proceed
             if (intAuthenticationCode == 1)
             {
-                ((CTransactionDataForRegistration)m_objTranscationData).m_registration_code = 1;
+                ((CTransactionDataForRegistration)m_objTransactionData).m_registration_code = 1;
 
-                SaveProfileData(m_objTranscationData.m_strWebsite,
-                            m_objTranscationData.m_strFormID,
-                            m_objTranscationData.m_strUserID,
-                            m_objTranscationData.m_strPassword);
+                SaveProfileData(m_objTransactionData.m_strWebsite,
+                            m_objTransactionData.m_strFormID,
+                            m_objTransactionData.m_strUserID,
+                            m_objTransactionData.m_strPassword);
             }
 
         }
@@ -450,8 +450,8 @@ namespace SyraRia.WLO
                     }
                     SaveWebsiteIcon(strWebsite);
 
-                    CWebsiteLogOnDatastore.GetInstance().AddProfile(m_objTranscationData.m_strUserName,
-                        m_objTranscationData.m_strDomain, strWebsite, newWDSProfile);
+                    CWebsiteLogOnDatastore.GetInstance().AddProfile(m_objTransactionData.m_strUserName,
+                        m_objTransactionData.m_strDomain, strWebsite, newWDSProfile);
 
                     CWebsiteLogOnDatastore.GetInstance().Commit();
 
@@ -493,7 +493,7 @@ namespace SyraRia.WLO
 
                 ArrayList arrProfiles = null;
 
-                if (CWebsiteLogOnDatastore.GetInstance().GetProfiles(m_objTranscationData.m_strUserName, m_objTranscationData.m_strDomain, strWebsite, out arrProfiles) > 0)
+                if (CWebsiteLogOnDatastore.GetInstance().GetProfiles(m_objTransactionData.m_strUserName, m_objTransactionData.m_strDomain, strWebsite, out arrProfiles) > 0)
                 {
                     foreach (WDSProfile objWdsProfile in arrProfiles)
                     {

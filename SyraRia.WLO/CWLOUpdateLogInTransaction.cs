@@ -13,7 +13,7 @@ namespace SyraRia.WLO
     {
         private Logger m_objLogger;
         protected static CWLOUpdateLogInTransaction m_instance = null;
-        protected CTransactionData m_objTranscationData = null;
+        protected CTransactionData m_objTransactionData = null;
 
         public static CWLOUpdateLogInTransaction GetInstance()
         {
@@ -39,8 +39,8 @@ namespace SyraRia.WLO
         public override void StartTransaction(CTransactionData objTransData)
         {
             CheckTransactionData(objTransData, typeof(CTransactionDataForUpdateLogIn));
-            m_objTranscationData = objTransData;
-            if (m_objTranscationData.m_blocking)
+            m_objTransactionData = objTransData;
+            if (m_objTransactionData.m_blocking)
             {
                 StartOperation();
             }
@@ -56,11 +56,11 @@ namespace SyraRia.WLO
         public override void StartWLOTransaction(CTransactionData objTransData, ref bool bStatus, int m_Type)
         {
             CheckTransactionData(objTransData, typeof(CTransactionDataForUpdateLogIn));
-            m_objTranscationData = objTransData;
-            if (m_objTranscationData.m_blocking)
+            m_objTransactionData = objTransData;
+            if (m_objTransactionData.m_blocking)
             {
                 StartWLOOperation(m_Type);
-                bStatus = (m_objTranscationData.m_authenticationReturnCode == 1);
+                bStatus = (m_objTransactionData.m_authenticationReturnCode == 1);
             }
             else
             {
@@ -70,21 +70,21 @@ namespace SyraRia.WLO
 
         protected override CTransactionData GetTransactionData()
         {
-            return m_objTranscationData;
+            return m_objTransactionData;
         }
 
         public string GetWebsiteName()
         {
-            return (m_objTranscationData != null) ? m_objTranscationData.m_strWebsite : "";
+            return (m_objTransactionData != null) ? m_objTransactionData.m_strWebsite : "";
         }
 
         public void GetUpdateLogInWebsiteName(ref string strUserName, ref string strDomainName, ref string strLogOnURL)
         {
-            if (m_objTranscationData != null)
+            if (m_objTransactionData != null)
             {
-                strUserName = m_objTranscationData.m_strUserName;
-                strDomainName = m_objTranscationData.m_strDomain;
-                strLogOnURL = m_objTranscationData.m_strWebsite;
+                strUserName = m_objTransactionData.m_strUserName;
+                strDomainName = m_objTransactionData.m_strDomain;
+                strLogOnURL = m_objTransactionData.m_strWebsite;
             }
         }
 
@@ -103,11 +103,11 @@ namespace SyraRia.WLO
             try
             {
                 m_bTransactionInProgress = true;
-                m_objSecondryDispatcher = Dispatcher.CurrentDispatcher;
+                m_objSecondaryDispatcher = Dispatcher.CurrentDispatcher;
 
                 CWebsiteLogOnModule.SetUICulture();
 
-                if (VerifyUserForWebLogon(m_objTranscationData, intUserMode) == 1 && bShowUpdateWindow)
+                if (VerifyUserForWebLogon(m_objTransactionData, intUserMode) == 1 && bShowUpdateWindow)
                 {
                     new UpdateLoginDialog().ShowDialog();
                 }

@@ -208,16 +208,16 @@ namespace SyraRia.WLO
                                 
                         if (m_objLogger != null)
                         {
-                            m_objLogger.Trace("- Transaction Event(OnFillingTransactionUpate)");
+                            m_objLogger.Trace("- Transaction Event(OnFillingTransactionUpdate)");
                         }
                         
-                        m_TransactionManager.m_TransacrtionUpdated -= new TransactionUpdateHandler(OnFillingTransactionUpate);
+                        m_TransactionManager.m_TransactionUpdated -= new TransactionUpdateHandler(OnFillingTransactionUpdate);
                         if (m_objLogger != null)
                         {
-                            m_objLogger.Trace("+ Transaction Event(OnFillingTransactionUpate)");
+                            m_objLogger.Trace("+ Transaction Event(OnFillingTransactionUpdate)");
                         }
 
-                        m_TransactionManager.m_TransacrtionUpdated += new TransactionUpdateHandler(OnFillingTransactionUpate);
+                        m_TransactionManager.m_TransactionUpdated += new TransactionUpdateHandler(OnFillingTransactionUpdate);
                         m_TransactionManager.StartTransaction(objData);
                        
                         if (m_objLogger != null)
@@ -293,16 +293,16 @@ namespace SyraRia.WLO
 
                     if (m_objLogger != null)
                     {
-                        m_objLogger.Trace("- Transaction Event(OnFillingTransactionUpate)");
+                        m_objLogger.Trace("- Transaction Event(OnFillingTransactionUpdate)");
                     }
                     
-                    m_TransactionManager.m_TransacrtionUpdated -= new TransactionUpdateHandler(OnFillingTransactionUpate);
+                    m_TransactionManager.m_TransactionUpdated -= new TransactionUpdateHandler(OnFillingTransactionUpdate);
                     if (m_objLogger != null)
                     {
-                        m_objLogger.Trace("+ Transaction Event(OnFillingTransactionUpate)");
+                        m_objLogger.Trace("+ Transaction Event(OnFillingTransactionUpdate)");
                     }
 
-                    m_TransactionManager.m_TransacrtionUpdated += new TransactionUpdateHandler(OnFillingTransactionUpate);
+                    m_TransactionManager.m_TransactionUpdated += new TransactionUpdateHandler(OnFillingTransactionUpdate);
                     m_TransactionManager.StartTransaction(objData);
                    
                     if (m_objLogger != null)
@@ -763,7 +763,7 @@ namespace SyraRia.WLO
 
         #region CallBacks
         //Called when a transaction is Completed/Aborted
-        private void OnFillingTransactionUpate(CTransactionData objData)
+        private void OnFillingTransactionUpdate(CTransactionData objData)
         {
             m_objData = objData;
             try
