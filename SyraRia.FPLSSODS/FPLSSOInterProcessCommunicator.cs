@@ -86,11 +86,11 @@ namespace SyraRia.FPLSSODS
 
                         if (m_Logger != null)
                             m_Logger.Trace("Channel acquired with URI " + strObjectName);
-                        IDictionary d = new Hashtable();
-                        d["authorizedGroup"] = WindowsIdentity.GetCurrent().Name;
-                        d["portName"] = strObjectName;
-                        d["name"] = strObjectName;
-                        m_ipcFPLServerChannel = new IpcServerChannel(d, null);
+                        IDictionary props = new Hashtable();
+                        props["authorizedGroup"] = WindowsIdentity.GetCurrent().Name;
+                        props["portName"] = strObjectName;
+                        props["name"] = strObjectName;
+                        m_ipcFPLServerChannel = new IpcServerChannel(props, null);
                         ChannelServices.RegisterChannel(m_ipcFPLServerChannel, true);
 
                         if (m_Logger != null)

@@ -293,7 +293,7 @@ namespace SyraRia.QLAccountDS
     /// </summary>
     public class CInterProcessCommunicator : IIPCTransceiver
     {
-        private static IpcServerChannel m_ipcFPLServerChannel = null;
+        private static IpcServerChannel m_ipcQLServerChannel = null;
         private static Logger m_Logger;
 
         private bool m_bChannelAcquired;
@@ -338,10 +338,10 @@ namespace SyraRia.QLAccountDS
                 {
                     if (null == ChannelServices.GetChannel(strObjectName))
                     {
-                        if (null != m_ipcFPLServerChannel)
+                        if (null != m_ipcQLServerChannel)
                         {
-                            m_ipcFPLServerChannel.StopListening(new Object());
-                            m_ipcFPLServerChannel = null;
+                            m_ipcQLServerChannel.StopListening(new Object());
+                            m_ipcQLServerChannel = null;
                         }
 
                         if (m_Logger != null)
@@ -355,8 +355,8 @@ namespace SyraRia.QLAccountDS
                         props["portName"] = strObjectName;
                         props["name"] = strObjectName;
 
-                        m_ipcFPLServerChannel = new IpcServerChannel(props, null);
-                        ChannelServices.RegisterChannel(m_ipcFPLServerChannel, true);
+                        m_ipcQLServerChannel = new IpcServerChannel(props, null);
+                        ChannelServices.RegisterChannel(m_ipcQLServerChannel, true);
 
                         if (m_Logger != null)
                         {
@@ -408,7 +408,7 @@ namespace SyraRia.QLAccountDS
 
                 if (m_bChannelAcquired == true)
                 {
-                    if (null == m_ipcFPLServerChannel || null == ChannelServices.GetChannel(m_ipcFPLServerChannel.ChannelName))
+                    if (null == m_ipcQLServerChannel || null == ChannelServices.GetChannel(m_ipcQLServerChannel.ChannelName))
                     {
                         if (m_Logger != null)
                         {
@@ -422,12 +422,12 @@ namespace SyraRia.QLAccountDS
                             m_Logger.Trace("Channel is registered, unregistering it");
                         }
 
-                        ChannelServices.UnregisterChannel(m_ipcFPLServerChannel);
+                        ChannelServices.UnregisterChannel(m_ipcQLServerChannel);
                     }
 
-                    if (null != m_ipcFPLServerChannel)
+                    if (null != m_ipcQLServerChannel)
                     {
-                        m_ipcFPLServerChannel = null;
+                        m_ipcQLServerChannel = null;
                     }
 
                     m_bChannelAcquired = false;

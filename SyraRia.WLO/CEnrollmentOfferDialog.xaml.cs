@@ -84,9 +84,9 @@ namespace SyraRia.WLO
             }
             // The lambdas ignore their arguments and forward to private methods, so each attach on
             // load has a matching detach on unload.
-            Loaded += (e, w) => CEnrollmentOfferDialogLoaded();
-            Unloaded += (e, w) => CEnrollmentOfferDialogUnloaded();
-            Closed += (e, w) => CEnrollmentOfferDialogClosed();
+            Loaded += (sender, e) => CEnrollmentOfferDialogLoaded();
+            Unloaded += (sender, e) => CEnrollmentOfferDialogUnloaded();
+            Closed += (sender, e) => CEnrollmentOfferDialogClosed();
         }
 
         /// <summary>

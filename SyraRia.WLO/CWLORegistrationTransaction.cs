@@ -31,9 +31,9 @@ namespace SyraRia.WLO
             {
                 if (objTransData != null)
                 {
-                    System.Type m_objTransDataType = objTransData.GetType();
-                    System.Type m_compareType = System.Type.GetType("SyraRia.WLO.CTransactionDataForRegistration");
-                    if (m_objTransDataType == m_compareType)
+                    System.Type objTransDataType = objTransData.GetType();
+                    System.Type objCompareType = System.Type.GetType("SyraRia.WLO.CTransactionDataForRegistration");
+                    if (objTransDataType == objCompareType)
                     {
                         m_objTransactionData = objTransData;
                         m_objPrimaryDispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
@@ -558,7 +558,7 @@ namespace SyraRia.WLO
                 return;
             }
 
-            string temp = strWebsite;
+            string strFullWebsite = strWebsite;
             strWebsite = m_objCWebsiteUtilities.GetFirstPartOfWebsite(strWebsite);
 
             if (m_objLogger != null)
@@ -589,7 +589,7 @@ namespace SyraRia.WLO
                     objIconDownloader = new SyraRia.TBAUtilities.CDownloadIconUtilities();
 
                 string target = strWebsite;
-                if (temp.StartsWith("https:\\\\") == true || temp.StartsWith("https://") == true)
+                if (strFullWebsite.StartsWith("https:\\\\") == true || strFullWebsite.StartsWith("https://") == true)
                 {
                     if (target.StartsWith("https:\\\\") == false && target.StartsWith("https://") == false)
                     {

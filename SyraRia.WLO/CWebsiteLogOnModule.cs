@@ -580,14 +580,14 @@ namespace SyraRia.WLO
                 if (CWebsiteLogOnDatastore.GetInstance().GetWebsiteNames(m_strUserName, m_strDomainName, out strWebsites) == 1)
                 {
                     WDSWebsite objWDSWebsite;
-                    ArrayList objaProfiles, MyList;
-                    WebNamesAndStatus WebNameSNStatusObj = null;
+                    ArrayList objaProfiles, arrWebNamesAndStatus;
+                    WebNamesAndStatus objWebNamesAndStatus = null;
 
                     foreach (string strWebsite in strWebsites)
                     {
                         if (CWebsiteLogOnDatastore.GetInstance().GetWebsite(m_strUserName, m_strDomainName, strWebsite, out objWDSWebsite) == 1)
                         {
-                            MyList = new ArrayList();
+                            arrWebNamesAndStatus = new ArrayList();
                             bData = null;
                             if(objWDSWebsite.Name.ToLower().EndsWith(".exe"))
                             {
@@ -606,23 +606,23 @@ namespace SyraRia.WLO
 
                                 foreach (WDSProfile objWDSProfile in objaProfiles)
                                 {
-                                    WebNameSNStatusObj = new WebNamesAndStatus();
-                                    WebNameSNStatusObj.m_strUserID = objWDSProfile.UserID;
-                                    WebNameSNStatusObj.m_strCommonName = GetCommonName(strWebsite);
-                                    WebNameSNStatusObj.m_strPassword = objWDSProfile.Password;
-                                    WebNameSNStatusObj.m_intStatus = objWDSProfile.IsLogInWithFP;
-                                    WebNameSNStatusObj.m_strFormID = objWDSProfile.FormId;
-                                    WebNameSNStatusObj.m_strFullAddress = objWDSProfile.FullAddress;
-                                    WebNameSNStatusObj.QLImageData = bData;
+                                    objWebNamesAndStatus = new WebNamesAndStatus();
+                                    objWebNamesAndStatus.m_strUserID = objWDSProfile.UserID;
+                                    objWebNamesAndStatus.m_strCommonName = GetCommonName(strWebsite);
+                                    objWebNamesAndStatus.m_strPassword = objWDSProfile.Password;
+                                    objWebNamesAndStatus.m_intStatus = objWDSProfile.IsLogInWithFP;
+                                    objWebNamesAndStatus.m_strFormID = objWDSProfile.FormId;
+                                    objWebNamesAndStatus.m_strFullAddress = objWDSProfile.FullAddress;
+                                    objWebNamesAndStatus.QLImageData = bData;
                                     if ((objWDSWebsite.QLAccountName != null) && (objWDSWebsite.QLAccountName.ToLower() == objWDSProfile.UserID.ToLower()))
                                     {
-                                        WebNameSNStatusObj.b_IsDefaultInQL = true;
+                                        objWebNamesAndStatus.b_IsDefaultInQL = true;
                                     }
                                     else
-                                        WebNameSNStatusObj.b_IsDefaultInQL = false;
-                                    MyList.Add(WebNameSNStatusObj);
+                                        objWebNamesAndStatus.b_IsDefaultInQL = false;
+                                    arrWebNamesAndStatus.Add(objWebNamesAndStatus);
                                 }
-                                htWebLogInPolicy.Add(strWebsite, MyList);
+                                htWebLogInPolicy.Add(strWebsite, arrWebNamesAndStatus);
                                 
                             }
                         }
@@ -874,7 +874,7 @@ namespace SyraRia.WLO
         }
         protected string GetCommonUserName(string strUsername)
         {
-            string strTempWebsiteUrl = "";
+            string strTempUserName = "";
             try
             {
                 int len = strUsername.IndexOf('/');
@@ -885,12 +885,12 @@ namespace SyraRia.WLO
 
                 if (strUsername.Length > len)
                 {
-                    strTempWebsiteUrl = strUsername.Substring(len + 1, strUsername.Length - len - 1);
+                    strTempUserName = strUsername.Substring(len + 1, strUsername.Length - len - 1);
 
                 }
                 else
                 {
-                    strTempWebsiteUrl = strUsername;
+                    strTempUserName = strUsername;
                 }
             }
             catch (Exception exp)
@@ -900,7 +900,7 @@ namespace SyraRia.WLO
                     m_objLogger.Trace(exp.Message);
                 }
             }
-            return strTempWebsiteUrl;
+            return strTempUserName;
         }
         //Remove http:// or https://
         protected void ProcessWebsiteUrl(ref string strWebsiteUrl)

@@ -77,9 +77,9 @@ namespace SyraRia.WLO
             catch (Exception ex)
             {                
             }
-            Loaded += (e, w) => MultipleProfilesDialogLoaded();
-            Unloaded += (e, w) => MultipleProfilesDialogUnloaded();
-            Closed += (e, w) => MultipleProfilesDialogClosed();
+            Loaded += (sender, e) => MultipleProfilesDialogLoaded();
+            Unloaded += (sender, e) => MultipleProfilesDialogUnloaded();
+            Closed += (sender, e) => MultipleProfilesDialogClosed();
             }
 
         /// <summary>

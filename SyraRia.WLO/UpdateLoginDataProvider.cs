@@ -86,9 +86,9 @@ namespace SyraRia.WLO
             string strDomainName = "";
             string strUserName = "";
 
-            CWLOUpdateLogInTransaction.GetInstance().GetUpdateLogInWebsiteName(ref strDomainName, ref strUserName, ref strLogOnURL);
-            ArrayList arrWebsiteList;
-            int iProfileCount = CWebsiteLogOnDatastore.GetInstance().GetProfiles(strDomainName, strUserName, strLogOnURL, out arrWebsiteList);
+            CWLOUpdateLogInTransaction.GetInstance().GetUpdateLogInWebsiteName(ref strUserName, ref strDomainName, ref strLogOnURL);
+            ArrayList arrProfileList;
+            int iProfileCount = CWebsiteLogOnDatastore.GetInstance().GetProfiles(strUserName, strDomainName, strLogOnURL, out arrProfileList);
             // One profile or none gives Hidden, which still keeps the list's layout space; e.g. a
             // count of 2 gives Visible.
             if (iProfileCount > 1)
@@ -110,13 +110,13 @@ namespace SyraRia.WLO
             string strDomainName = "";
             string strUserName = "";
             ObservableCollection<WDSProfile> arrProfiles = new ObservableCollection<WDSProfile>();
-            CWLOUpdateLogInTransaction.GetInstance().GetUpdateLogInWebsiteName(ref strDomainName, ref strUserName, ref strLogOnURL);
-            ArrayList arrWebsiteList;
-            int iProfileCount = CWebsiteLogOnDatastore.GetInstance().GetProfiles(strDomainName, strUserName, strLogOnURL, out arrWebsiteList);
-            // The count returned by the datastore decides whether arrWebsiteList is read at all.
+            CWLOUpdateLogInTransaction.GetInstance().GetUpdateLogInWebsiteName(ref strUserName, ref strDomainName, ref strLogOnURL);
+            ArrayList arrProfileList;
+            int iProfileCount = CWebsiteLogOnDatastore.GetInstance().GetProfiles(strUserName, strDomainName, strLogOnURL, out arrProfileList);
+            // The count returned by the datastore decides whether arrProfileList is read at all.
             if (iProfileCount > 0)
             {
-                foreach (WDSProfile profile in arrWebsiteList)
+                foreach (WDSProfile profile in arrProfileList)
                 {
                     // Each entry is cast to WDSProfile and its Clone is added instead of the
                     // datastore's own object; the ObservableCollection lets bound lists see later

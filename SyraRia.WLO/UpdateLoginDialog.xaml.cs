@@ -48,7 +48,7 @@ namespace SyraRia.WLO
             catch (Exception)
             {
             }
-            Closed += (e, w) => Resources.MergedDictionaries.Clear();
+            Closed += (sender, e) => Resources.MergedDictionaries.Clear();
 
             txtHeaderText.Text = m_objDataProvider.GetHeadingMessage();
             lstProfiles.Visibility = m_objDataProvider.DisplayListBox();
