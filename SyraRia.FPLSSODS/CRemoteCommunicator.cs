@@ -139,7 +139,7 @@ namespace SyraRia.FPLSSODS
                         {
                             if ((dtTime - m_lstFPLSSOProfile[i].TimeStamp).TotalSeconds < iTimeOut)
                             {
-                                objProfile_out = (CFPLSSOProfile)m_lstFPLSSOProfile[i];
+                                objProfile_out = m_lstFPLSSOProfile[i];
                                 m_lstFPLSSOProfile.RemoveAt(i);
                                 bRet = true;
                                 break;

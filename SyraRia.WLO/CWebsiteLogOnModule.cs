@@ -659,10 +659,8 @@ namespace SyraRia.WLO
                 WDSUser objWDSUser = new WDSUser();
                 objWDSUser.Name = m_strUserName;
                 objWDSUser.Domain = m_strDomainName;
-                string strwebsite;
-                foreach (string webname in htWebLogInPolicy.Keys)
+                foreach (string strwebsite in htWebLogInPolicy.Keys)
                 {
-                    strwebsite = (string)webname;
                     if (objWDSProfileList.Count == 0)
                     {
                         objWDSWebsite.Name = strwebsite;
