@@ -170,7 +170,7 @@ namespace SyraRia.WLO
             {
                 // Code 0 with timer -1 asks the subscriber to start enrolment now; -1 lies outside
                 // every reminder index.
-                m_EnrollmentDlgUpdateEvent(0, -1);
+                m_EnrollmentDlgUpdateEvent(ENROLL_NOW_ID, -1);
             }
             // close diag
             this.Close();
@@ -188,7 +188,7 @@ namespace SyraRia.WLO
             if ((m_EnrollmentDlgUpdateEvent != null) && (cbxRemindTimer.SelectedIndex != 0))
             {                
                 // Index 0 is offset;
-                m_EnrollmentDlgUpdateEvent(1, cbxRemindTimer.SelectedIndex);
+                m_EnrollmentDlgUpdateEvent(ILL_DO_THIS_LATER_ID, cbxRemindTimer.SelectedIndex);
             }
             // close diag
             this.Close();            
@@ -209,7 +209,7 @@ namespace SyraRia.WLO
                 {
                     // Timer value 4 is one past the highest combo index 3, so the subscriber can
                     // tell never apart from a reminder.
-                    m_EnrollmentDlgUpdateEvent(1, 4);
+                    m_EnrollmentDlgUpdateEvent(ILL_DO_THIS_LATER_ID, 4);
                 }
             }
 
