@@ -116,13 +116,13 @@ namespace SyraRia.WLO
 
                 if (intEnrollementCount > 0)
                 {
-                    SyraRia.WDS.WDSUser objWDSIUser = null;
+                    SyraRia.WDS.WDSUser objWDSUser = null;
 
 
-                    SyraRia.WDS.CWebsiteLogOnDatastore.GetInstance().GetUser(m_objTransactionData.m_strUserName, m_objTransactionData.m_strDomain, out objWDSIUser);
+                    SyraRia.WDS.CWebsiteLogOnDatastore.GetInstance().GetUser(m_objTransactionData.m_strUserName, m_objTransactionData.m_strDomain, out objWDSUser);
 
 
-                    if (objWDSIUser != null)
+                    if (objWDSUser != null)
                     {
                         if (!ExistProfileData(m_objTransactionData.m_strWebsite, m_objTransactionData.m_strFormID, m_objTransactionData.m_strUserID, m_objTransactionData.m_strPassword))
                         {
@@ -262,9 +262,7 @@ namespace SyraRia.WLO
                         SyraRia.TBAUtilities.CDBUtilities.GetInstance().GetInstallDirPath(ref strInstallDir);
                         if (strInstallDir != "")
                         {
-                            string strAppPath = "";
-
-                            strAppPath = strInstallDir + "SyraRiaApplication.exe";
+                            string strAppPath = strInstallDir + "SyraRiaApplication.exe";
 
                             System.Diagnostics.ProcessStartInfo
                                 processInfo = new System.Diagnostics.ProcessStartInfo(strAppPath);

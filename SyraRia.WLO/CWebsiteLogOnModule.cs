@@ -654,11 +654,7 @@ namespace SyraRia.WLO
                 CWebsiteLogOnDatastore.GetInstance().GetWebsiteNames(m_strUserName, m_strDomainName, out strWebsites);
                 WDSProfile objWDSProfile = new WDSProfile();
                 WDSWebsite objWDSWebsite = new WDSWebsite();
-                ArrayList websiteList = new ArrayList();
                 ArrayList objWDSProfileList = new ArrayList();
-                WDSUser objWDSUser = new WDSUser();
-                objWDSUser.Name = m_strUserName;
-                objWDSUser.Domain = m_strDomainName;
                 foreach (string strwebsite in htWebLogInPolicy.Keys)
                 {
                     if (objWDSProfileList.Count == 0)
@@ -843,17 +839,17 @@ namespace SyraRia.WLO
             {
                 if (strWebsiteUrl.ToLower ().IndexOf(".exe")>-1)
                 {
-                    int lastpartoflink = strWebsiteUrl.LastIndexOf("\\");
-                    strTempWebsiteUrl = strWebsiteUrl.Substring(lastpartoflink+1);
+                    int lastBackslash = strWebsiteUrl.LastIndexOf("\\");
+                    strTempWebsiteUrl = strWebsiteUrl.Substring(lastBackslash+1);
                 }
                 else
                 {
 
-                    int len = (strWebsiteUrl.Length - strWebsiteUrl.Remove(0, strWebsiteUrl.IndexOf(".") + 1).Length) - 1;
+                    int firstDot = (strWebsiteUrl.Length - strWebsiteUrl.Remove(0, strWebsiteUrl.IndexOf(".") + 1).Length) - 1;
                     int lastDot = strWebsiteUrl.LastIndexOf(".");
-                    if (lastDot > len)
+                    if (lastDot > firstDot)
                     {
-                        strTempWebsiteUrl = strWebsiteUrl.Substring(len + 1, lastDot - len - 1);
+                        strTempWebsiteUrl = strWebsiteUrl.Substring(firstDot + 1, lastDot - firstDot - 1);
                     }
                     else
                     {
@@ -875,15 +871,15 @@ namespace SyraRia.WLO
             string strTempUserName = "";
             try
             {
-                int len = strUsername.IndexOf('/');
+                int slashIndex = strUsername.IndexOf('/');
                 if (m_objLogger != null)
                 {
-                    m_objLogger.Trace("/ index is " + len + ", username length is " + strUsername.Length);
+                    m_objLogger.Trace("/ index is " + slashIndex + ", username length is " + strUsername.Length);
                 }
 
-                if (strUsername.Length > len)
+                if (strUsername.Length > slashIndex)
                 {
-                    strTempUserName = strUsername.Substring(len + 1, strUsername.Length - len - 1);
+                    strTempUserName = strUsername.Substring(slashIndex + 1, strUsername.Length - slashIndex - 1);
 
                 }
                 else
